@@ -1,0 +1,94 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace NGAppStart.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void RunningProgramAppliesManifestSentFromAnotherProcess()
+        {
+            Stubs.StartDriver();
+            string manifest = UpdateTests.MakeManifest(out string target);
+            Process program = Process.Start(new ProcessStartInfo("mono", "NGAppStart.exe")
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                UseShellExecute = false
+            });
+            try
+            {
+                NGUtility.MessagePasser.Initialize("f2fefea8-9023-44d7-851a-0f53d494120c", "dc306bb3-7f73-4a5b-8e7e-839289a3ba81");
+                Assert.True(Stubs.WaitFor(() => NGUtility.MessagePasser.TargetIsAlive));
+
+                NGUtility.MessagePasser.SendMessage(manifest);
+
+                Assert.True(Stubs.WaitFor(() => File.ReadAllText(target) == "new"));
+                Assert.False(program.HasExited);
+            }
+            finally
+            {
+                program.Kill();
+            }
+        }
+
+        [Fact]
+        public void MessageReachesOnlyTheWindowWithTheTargetCaption()
+        {
+            string received = null;
+            NGUtility.MessagePasser.NewWinMessageEventHandler handler = (sender, message) => received = (string)message;
+            NGUtility.MessagePasser.NewWinMessage += handler;
+            try
+            {
+                NGUtility.MessagePasser.Initialize("test-window", "no-such-window");
+                Assert.False(NGUtility.MessagePasser.TargetIsAlive);
+                NGUtility.MessagePasser.SendMessage("lost");
+
+                NGUtility.MessagePasser.Initialize("test-window", "test-window");
+                Assert.True(NGUtility.MessagePasser.TargetIsAlive);
+                NGUtility.MessagePasser.SendMessage("found");
+                Stubs.WaitFor(() => { Application.DoEvents(); return received != null; });
+
+                Assert.Equal("found", received);
+                Assert.True(NGUtility.MessagePasser.GetCurrentDPIPerCent > 0);
+            }
+            finally
+            {
+                NGUtility.MessagePasser.NewWinMessage -= handler;
+            }
+        }
+
+        [Fact]
+        public void AppReadyOnceTheRunningInstanceSaysSo()
+        {
+            Assert.False(Program.AppReady(true));
+            Program.AppReady(false);
+            Assert.True(Program.AppReady(true));
+        }
+
+        [Fact]
+        public void StartChecksAndBranding()
+        {
+            Stubs.StartDriver();
+            Assert.True(DotNetFramework.CheckHealth());
+            Assert.True(RSMServices.CheckDrivers());
+            Assert.True(WMITester.CheckWMIAvailability());
+            foreach (Process driver in Process.GetProcessesByName(RSMServices.DRIVER_SERVICE_PROCESS))
+            {
+                driver.Kill();
+                driver.WaitForExit();
+            }
+            Assert.True(Stubs.WaitFor(() => !RSMServices.CheckHealth()));
+            Stubs.StartDriver();
+
+            Assert.False(NGVendor.VendorInfo.IsOEM);
+            Assert.Contains("Copyright", NGVendor.VendorInfo.GetText("copyright"));
+            Assert.Equal("true", NGVendor.VendorInfo.GetText("support-rsm"));
+            Assert.NotNull(NGVendor.VendorInfo.GetImageLegacy("UtilityLogo"));
+            Assert.Equal("", NGVendor.VendorInfo.GetText("no-such-key"));
+            Assert.Null(NGVendor.VendorInfo.GetImageLegacy("NoSuchImage"));
+        }
+    }
+}

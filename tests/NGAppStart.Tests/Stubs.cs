@@ -1,0 +1,34 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Xunit;
+
+// The tests start the program and the driver stand-in, which are one per machine
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NGAppStart.Tests
+{
+    static class Stubs
+    {
+        public static void StartDriver()
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(folder, "stubs", "driver.sh")))
+            {
+                folder = Path.GetDirectoryName(folder.TrimEnd('/'));
+            }
+            Process.Start("sh", "\"" + Path.Combine(folder, "stubs", "driver.sh") + "\"").WaitForExit();
+            Assert.True(WaitFor(RSMServices.CheckHealth));
+        }
+
+        public static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            return condition();
+        }
+    }
+}
