@@ -32,8 +32,14 @@ namespace NGAppStart
             }
 
             XmlReader reader = XmlReader.Create(Application.StartupPath + @"\AppConfig.xml");
-            _AppConfig.Load(reader);
-            reader.Close();
+            try
+            {
+                _AppConfig.Load(reader);
+            }
+            finally
+            {
+                reader.Close();
+            }
 
             _Root = _AppConfig.DocumentElement;
             _Settings = _Root["settings"];

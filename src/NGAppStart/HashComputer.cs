@@ -24,7 +24,7 @@ namespace NGAppStart
 
         public static string GetFileMD5HashHEX(FileInfo file)
         {
-            FileStream stream = new FileStream(file.FullName, FileMode.Open);
+            FileStream stream = new FileStream(file.FullName, FileMode.Open, FileAccess.Read);
             MD5 md5 = MD5.Create();
             byte[] hash = md5.ComputeHash(stream);
             String str = string.Empty;

@@ -46,7 +46,7 @@ namespace NGAppStart
                     fileUpdate.Name = file.Attribute("name").Value;
                     fileUpdate.Version = file.Attribute("version").Value;
                     fileUpdate.Type = file.Attribute("type").Value;
-                    fileUpdate.FileType = (file.LastAttribute.Name == "fileType") ?
+                    fileUpdate.FileType = (file.Attribute("fileType") != null) ?
                         file.Attribute("fileType").Value: "Common";
 
                     var sourceElement = file.Element("SourceURI");

@@ -30,6 +30,7 @@ namespace NGAppStart
 
                     do
                     {
+                        restartApp = false;
                         SplashScreen frmSplash;
                         frmSplash = new SplashScreen();
                         frmSplash.AutoScaleMode = AutoScaleMode.None;

@@ -67,6 +67,8 @@ namespace NGUtility
                 System.Drawing.Graphics gfx = form.CreateGraphics();
                 int dpi = (int)gfx.DpiX;
                 int percentFactor = (dpi * 100 / 96);
+                gfx.Dispose();
+                form.Dispose();
                 return  percentFactor;
             }
         }
@@ -97,7 +99,7 @@ namespace NGUtility
             IntPtr hTargetWnd = NativeMethods.FindWindow(null, this.targetWindowCaption);
             if (hTargetWnd != (IntPtr)0)
             {
-                byte[] sarr = System.Text.Encoding.ASCII.GetBytes((string)message);
+                byte[] sarr = System.Text.Encoding.UTF8.GetBytes((string)message);
                 int len = sarr.Length;
                 string label = message.ToString();
                 IntPtr cds = Marshal.AllocHGlobal(IntPtr.Size * 3 + len); // you will have to free this by calling Marshal.FreeHGlobal
@@ -139,7 +141,7 @@ namespace NGUtility
                         if (size > 0)
                             System.Runtime.InteropServices.Marshal.Copy(lp, sarr, 0, sarr.Length);
 
-                        String strMessage = System.Text.Encoding.ASCII.GetString(sarr);
+                        String strMessage = System.Text.Encoding.UTF8.GetString(sarr);
                         singleton.OnNewMessage(strMessage);
                     }
                 }

@@ -35,6 +35,45 @@ namespace NGAppStart.Tests
         }
 
         [Fact]
+        public void ProgramEndsWhenACheckFailsAfterARestart()
+        {
+            Stubs.StartDriver();
+            string manifest = UpdateTests.MakeManifest(out string target);
+            Process program = Process.Start(new ProcessStartInfo("mono", "NGAppStart.exe")
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                UseShellExecute = false
+            });
+            try
+            {
+                NGUtility.MessagePasser.Initialize("f2fefea8-9023-44d7-851a-0f53d494120c", "dc306bb3-7f73-4a5b-8e7e-839289a3ba81");
+                Assert.True(Stubs.WaitFor(() => NGUtility.MessagePasser.TargetIsAlive));
+                Stubs.StopDriver();
+
+                NGUtility.MessagePasser.SendMessage(manifest);
+
+                // The driver error box after the restart, answered with Enter
+                bool Xdotool(string arguments)
+                {
+                    Process xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false });
+                    xdotool.WaitForExit();
+                    return xdotool.ExitCode == 0;
+                }
+                Assert.True(Stubs.WaitFor(() => Xdotool("search --name \"Launch Error\"")));
+                Assert.True(Xdotool("search --name \"Launch Error\" key --window %1 Return"));
+                Assert.True(program.WaitForExit(10000));
+            }
+            finally
+            {
+                if (!program.HasExited)
+                {
+                    program.Kill();
+                }
+                Stubs.StartDriver();
+            }
+        }
+
+        [Fact]
         public void MessageReachesOnlyTheWindowWithTheTargetCaption()
         {
             string received = null;
@@ -75,12 +114,7 @@ namespace NGAppStart.Tests
             Assert.True(DotNetFramework.CheckHealth());
             Assert.True(RSMServices.CheckDrivers());
             Assert.True(WMITester.CheckWMIAvailability());
-            foreach (Process driver in Process.GetProcessesByName(RSMServices.DRIVER_SERVICE_PROCESS))
-            {
-                driver.Kill();
-                driver.WaitForExit();
-            }
-            Assert.True(Stubs.WaitFor(() => !RSMServices.CheckHealth()));
+            Stubs.StopDriver();
             Stubs.StartDriver();
 
             Assert.False(NGVendor.VendorInfo.IsOEM);

@@ -22,6 +22,16 @@ namespace NGAppStart.Tests
             Assert.True(WaitFor(RSMServices.CheckHealth));
         }
 
+        public static void StopDriver()
+        {
+            foreach (Process driver in Process.GetProcessesByName(RSMServices.DRIVER_SERVICE_PROCESS))
+            {
+                driver.Kill();
+                driver.WaitForExit();
+            }
+            Assert.True(WaitFor(() => !RSMServices.CheckHealth()));
+        }
+
         public static bool WaitFor(Func<bool> condition)
         {
             for (int i = 0; i < 100 && !condition(); i++)

@@ -9,10 +9,10 @@ namespace NGAppStart.Tests
 {
     public class UpdateTests
     {
-        // A manifest that brings "new" over a target that holds "old"
+        // A manifest that brings "new" over a target that holds "old", in a folder whose name is not all ASCII
         public static string MakeManifest(out string target)
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            string folder = Path.Combine(Path.GetTempPath(), "Übernahme-" + Guid.NewGuid());
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "source.txt"), "new");
             target = Path.Combine(folder, "target.txt");
@@ -60,14 +60,26 @@ namespace NGAppStart.Tests
                 });
             }
             manifest.SaveManifest(path);
-
-            NGAppUpdateManifest loaded = new NGAppUpdateManifest();
-            Assert.True(loaded.LoadManifest(path));
-            Assert.Equal("3.1", loaded.Version);
-            Assert.Equal(new[] { "Common", Environment.Is64BitOperatingSystem ? "x64" : "x86" },
-                loaded.FileUpdates.Select(f => f.Name));
-            Assert.Equal(42, loaded.FileUpdates[0].SizeInBytes);
             Assert.Matches("^[0-9a-f]{32}$", XDocument.Load(path).Root.Attribute("hash").Value);
+
+            // The same manifest with fileType as the first attribute of each File
+            XDocument moved = XDocument.Load(path);
+            foreach (XElement file in moved.Root.Elements("File"))
+            {
+                file.ReplaceAttributes(file.Attributes().OrderBy(attribute => attribute.Name != "fileType").ToList());
+            }
+            string movedPath = path + ".moved.xml";
+            moved.Save(movedPath);
+
+            foreach (string manifestPath in new[] { path, movedPath })
+            {
+                NGAppUpdateManifest loaded = new NGAppUpdateManifest();
+                Assert.True(loaded.LoadManifest(manifestPath));
+                Assert.Equal("3.1", loaded.Version);
+                Assert.Equal(new[] { "Common", Environment.Is64BitOperatingSystem ? "x64" : "x86" },
+                    loaded.FileUpdates.Select(f => f.Name));
+                Assert.Equal(42, loaded.FileUpdates[0].SizeInBytes);
+            }
         }
 
         [Theory]
@@ -95,7 +107,10 @@ namespace NGAppStart.Tests
             File.WriteAllText(path, "abc");
 
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", HashComputer.GetHash("abc"));
-            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", HashComputer.GetFileMD5HashHEX(new FileInfo(path)));
+            using (File.OpenRead(path)) // while another reader has it open
+            {
+                Assert.Equal("900150983cd24fb0d6963f7d28e17f72", HashComputer.GetFileMD5HashHEX(new FileInfo(path)));
+            }
         }
     }
 }
