@@ -13,16 +13,9 @@ namespace NGAppStart.Tests
         {
             Stubs.StartDriver();
             string manifest = UpdateTests.MakeManifest(out string target);
-            Process program = Process.Start(new ProcessStartInfo("mono", "NGAppStart.exe")
-            {
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-                UseShellExecute = false
-            });
+            Process program = Stubs.StartProgram();
             try
             {
-                NGUtility.MessagePasser.Initialize("f2fefea8-9023-44d7-851a-0f53d494120c", "dc306bb3-7f73-4a5b-8e7e-839289a3ba81");
-                Assert.True(Stubs.WaitFor(() => NGUtility.MessagePasser.TargetIsAlive));
-
                 NGUtility.MessagePasser.SendMessage(manifest);
 
                 Assert.True(Stubs.WaitFor(() => File.ReadAllText(target) == "new"));
@@ -39,15 +32,9 @@ namespace NGAppStart.Tests
         {
             Stubs.StartDriver();
             string manifest = UpdateTests.MakeManifest(out string target);
-            Process program = Process.Start(new ProcessStartInfo("mono", "NGAppStart.exe")
-            {
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-                UseShellExecute = false
-            });
+            Process program = Stubs.StartProgram();
             try
             {
-                NGUtility.MessagePasser.Initialize("f2fefea8-9023-44d7-851a-0f53d494120c", "dc306bb3-7f73-4a5b-8e7e-839289a3ba81");
-                Assert.True(Stubs.WaitFor(() => NGUtility.MessagePasser.TargetIsAlive));
                 Stubs.StopDriver();
 
                 NGUtility.MessagePasser.SendMessage(manifest);

@@ -22,6 +22,19 @@ namespace NGAppStart.Tests
             Assert.True(WaitFor(RSMServices.CheckHealth));
         }
 
+        // The program as a user starts it, once it is the running instance that takes messages
+        public static Process StartProgram()
+        {
+            Process program = Process.Start(new ProcessStartInfo("mono", "NGAppStart.exe")
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                UseShellExecute = false
+            });
+            NGUtility.MessagePasser.Initialize("f2fefea8-9023-44d7-851a-0f53d494120c", "dc306bb3-7f73-4a5b-8e7e-839289a3ba81");
+            Assert.True(WaitFor(() => NGUtility.MessagePasser.TargetIsAlive));
+            return program;
+        }
+
         public static void StopDriver()
         {
             foreach (Process driver in Process.GetProcessesByName(RSMServices.DRIVER_SERVICE_PROCESS))
