@@ -31,8 +31,7 @@ namespace NGAppStart
                     do
                     {
                         restartApp = false;
-                        SplashScreen frmSplash;
-                        frmSplash = new SplashScreen();
+                        SplashScreen frmSplash = new SplashScreen();
                         frmSplash.AutoScaleMode = AutoScaleMode.None;
 
                         if (args.Length >= 1)
@@ -52,7 +51,7 @@ namespace NGAppStart
                             frmSplash.picSplashUtilityLogo.Refresh();
                         }
                         
-                        if(!NGVendor.VendorInfo.IsOEM || !(NGVendor.VendorInfo.GetText("support-rsm") != "true"))
+                        if(!NGVendor.VendorInfo.IsOEM || NGVendor.VendorInfo.GetText("support-rsm") == "true")
                         {
                             if (!DotNetFramework.CheckHealth())
                             {
@@ -64,7 +63,7 @@ namespace NGAppStart
                             }
                             else if (!RSMServices.CheckDrivers())
                             {
-                                MessageBox.Show("Unable to find required Scanner Drivers, 123Scan2 cannot be launched. Please reinstall 123Scan2 to fix the issue", "Driver Not Found", MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                                MessageBox.Show("Unable to find required Scanner Drivers, 123Scan2 cannot be launched. Please reinstall 123Scan2 to fix the issue", "Driver Not Found", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 Application.Exit();
 
                             }
@@ -121,24 +120,24 @@ namespace NGAppStart
             }
             else
             {
-                String[] argg = Environment.GetCommandLineArgs();
+                String[] commandLineArgs = Environment.GetCommandLineArgs();
                 Random randomNumber = new Random();
                 int count = 0;
                 while (!AppReady(true))
                 {
-                    System.Threading.Thread.Sleep(randomNumber.Next(50) * 10 + 500);
+                    Thread.Sleep(randomNumber.Next(50) * 10 + 500);
                     count++;
                     if (count > 20)
                         return;
                 }
 
                 NGUtility.MessagePasser.Initialize("f2fefea8-9023-44d7-851a-0f53d494120c", "dc306bb3-7f73-4a5b-8e7e-839289a3ba81");
-                if (argg.Length >= 2)
+                if (commandLineArgs.Length >= 2)
                 {
-                    NGUtility.MessagePasser.SendMessage(argg[1].ToString());
+                    NGUtility.MessagePasser.SendMessage(commandLineArgs[1]);
                     return;
                 }
-                NGUtility.MessagePasser.SendMessage(("No File").GetHashCode().ToString());
+                NGUtility.MessagePasser.SendMessage("No File".GetHashCode().ToString());
             }
         }
 

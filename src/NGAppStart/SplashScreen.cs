@@ -32,7 +32,7 @@ namespace NGAppStart
 
         private void MessagePasser_NewWinMessage(object sender, object message)
         {
-            if ((string)message == ("No File").GetHashCode().ToString())
+            if ((string)message == "No File".GetHashCode().ToString())
             {
                 Activate();
             }
