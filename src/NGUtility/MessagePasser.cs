@@ -66,10 +66,10 @@ namespace NGUtility
 
                 System.Drawing.Graphics gfx = form.CreateGraphics();
                 int dpi = (int)gfx.DpiX;
-                int percentFactor = (dpi * 100 / 96);
+                int percentFactor = dpi * 100 / 96;
                 gfx.Dispose();
                 form.Dispose();
-                return  percentFactor;
+                return percentFactor;
             }
         }
 
@@ -91,23 +91,22 @@ namespace NGUtility
         private bool isTargetAlive()
         {
             IntPtr hTargetWnd = NativeMethods.FindWindow(null, this.targetWindowCaption);
-            return hTargetWnd != (IntPtr)0;
+            return hTargetWnd != IntPtr.Zero;
         }
 
         private bool SendMessageToWindow(object message)
         {
             IntPtr hTargetWnd = NativeMethods.FindWindow(null, this.targetWindowCaption);
-            if (hTargetWnd != (IntPtr)0)
+            if (hTargetWnd != IntPtr.Zero)
             {
-                byte[] sarr = System.Text.Encoding.UTF8.GetBytes((string)message);
-                int len = sarr.Length;
-                string label = message.ToString();
+                byte[] bytes = Encoding.UTF8.GetBytes((string)message);
+                int len = bytes.Length;
                 IntPtr cds = Marshal.AllocHGlobal(IntPtr.Size * 3 + len); // you will have to free this by calling Marshal.FreeHGlobal
                 Marshal.WriteIntPtr(cds, 0, IntPtr.Zero);
                 Marshal.WriteIntPtr(cds, IntPtr.Size, (IntPtr)len);
                 IntPtr lp = new IntPtr(cds.ToInt64() + IntPtr.Size * 3);
                 Marshal.WriteIntPtr(cds, IntPtr.Size * 2, lp);
-                Marshal.Copy(sarr, 0, lp, len);
+                Marshal.Copy(bytes, 0, lp, len);
                 NativeMethods.SendMessage(hTargetWnd, NativeMethods.WM_COPYDATA, IntPtr.Zero, cds);
                 Marshal.FreeHGlobal(cds);
 
@@ -137,11 +136,11 @@ namespace NGUtility
                     IntPtr lp = Marshal.ReadIntPtr(m.LParam, IntPtr.Size * 2);
                     if (size >= 0 && (size == 0 || lp != IntPtr.Zero))
                     {
-                        byte[] sarr = new byte[size];
+                        byte[] bytes = new byte[size];
                         if (size > 0)
-                            System.Runtime.InteropServices.Marshal.Copy(lp, sarr, 0, sarr.Length);
+                            Marshal.Copy(lp, bytes, 0, bytes.Length);
 
-                        String strMessage = System.Text.Encoding.UTF8.GetString(sarr);
+                        String strMessage = Encoding.UTF8.GetString(bytes);
                         singleton.OnNewMessage(strMessage);
                     }
                 }
