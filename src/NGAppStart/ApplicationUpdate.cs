@@ -184,44 +184,40 @@ namespace NGAppStart
             }
         }
 
-        private string getAbsolutePath(string uRIPrefix, string relativePath)
+        private string getAbsolutePath(string uriPrefix, string relativePath)
         {
             string strippedPath = relativePath.Trim().TrimStart(new char[]{'\\'});
             Uri uriBase;
             string localizedPath = strippedPath.TrimStart(new char[] { '/' });
 
-            if (uRIPrefix.ToLower().Trim() == URL_PREFIX_APP_ROOT.ToLower())
+            if (uriPrefix.ToLower().Trim() == URL_PREFIX_APP_ROOT.ToLower())
             {
                 uriBase = new Uri(new Uri(Application.StartupPath + Path.DirectorySeparatorChar),
                     localizedPath);
             }
-            else if (uRIPrefix.ToLower().Trim() == URL_PREFIX_APP_DATA.ToLower())
+            else if (uriPrefix.ToLower().Trim() == URL_PREFIX_APP_DATA.ToLower())
             {
                 uriBase = new Uri(new Uri(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)
                     + Path.DirectorySeparatorChar + Application.ProductName + Path.DirectorySeparatorChar),
                     localizedPath);
             }
-            else if (uRIPrefix.ToLower().Trim() == URL_PREFIX_DRIVER_ROOT.ToLower())
+            else if (uriPrefix.ToLower().Trim() == URL_PREFIX_DRIVER_ROOT.ToLower())
             {
                 uriBase = new Uri(new Uri(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)
                     + Path.DirectorySeparatorChar + "Pritatro Scanner\\Common" + Path.DirectorySeparatorChar),
                     localizedPath);
             }
-            else if (uRIPrefix.Trim() != string.Empty)
+            else if (uriPrefix.Trim() != string.Empty)
             {
-                uriBase = new Uri(new Uri(uRIPrefix.Trim().TrimEnd(new char[] { '\\' }) + Path.DirectorySeparatorChar), localizedPath);
+                uriBase = new Uri(new Uri(uriPrefix.Trim().TrimEnd(new char[] { '\\' }) + Path.DirectorySeparatorChar), localizedPath);
             }
             else
             {
                 uriBase = new Uri(localizedPath);
             }
-            string absLocalUri = uriBase.LocalPath;
-            string absUri = uriBase.AbsoluteUri;
-            bool isAbsUri = uriBase.IsFile;
-            uriBase = null;
-            if (isAbsUri)
-                return absLocalUri;
-            return absUri;
+            if (uriBase.IsFile)
+                return uriBase.LocalPath;
+            return uriBase.AbsoluteUri;
         }
     }
 }
