@@ -38,8 +38,7 @@ namespace NGAppStart
                 XDocument xmlManifest = XDocument.Load(filePath);
                 XElement root = xmlManifest.Root;
                 Version = root.Attribute("version").Value;
-                var files = root.Elements("File");
-                foreach (XElement file in files)
+                foreach (XElement file in root.Elements("File"))
                 {
                     ApplicationUpdate fileUpdate = new ApplicationUpdate();
 
@@ -68,7 +67,7 @@ namespace NGAppStart
 
                     FileUpdates.Add(fileUpdate);
                 }
-                    filterFilesForOS();
+                filterFilesForOS();
             }
             catch { return false; }
             return true;
@@ -77,8 +76,7 @@ namespace NGAppStart
         private void filterFilesForOS()
         {
             string osType = NGUtility.Util.Is64BitOperatingSystem() ? "x64" : "x86";
-            List<ApplicationUpdate> filteredFiles = FileUpdates.FindAll(s => s.FileType.Contains("Common") || s.FileType.Contains(osType));
-            FileUpdates = filteredFiles;
+            FileUpdates = FileUpdates.FindAll(s => s.FileType.Contains("Common") || s.FileType.Contains(osType));
         }
 
         public bool SaveManifest(string filePath)
@@ -99,9 +97,9 @@ namespace NGAppStart
             return true;
         }
 
-        void fileTagWrite(List<ApplicationUpdate> FileUpdates)
+        void fileTagWrite(List<ApplicationUpdate> fileUpdates)
         {
-            foreach(ApplicationUpdate updateFile in FileUpdates)
+            foreach(ApplicationUpdate updateFile in fileUpdates)
             {
                 writer.WriteStartElement("File");
                 writer.WriteAttributeString("name", updateFile.Name);
